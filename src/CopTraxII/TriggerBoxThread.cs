@@ -1,0 +1,7 @@
+namespace CopTraxII
+{
+	public class TriggerBoxThread
+	{
+		protected GenericUSBHIDLibrary m_usb;
+	}
+}

@@ -1,0 +1,17 @@
+// Stand-in for the USB HID link to the CopTrax II trigger box, a device these machines lack.
+// It keeps every report it is written, in order, in Reports, and reports each write as sent.
+using System.Collections.Generic;
+
+namespace CopTraxII
+{
+	public class GenericUSBHIDLibrary
+	{
+		public List<byte[]> Reports = new List<byte[]>();
+
+		public bool WriteRawByteDevice(byte[] report)
+		{
+			Reports.Add(report);
+			return true;
+		}
+	}
+}
