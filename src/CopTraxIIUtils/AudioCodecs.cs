@@ -253,6 +253,7 @@ namespace CopTraxIIUtils
 			}
 			writebuffer = Utils.HexStringToByteArray(packet);
 			success = m_usb.WriteRawByteDevice(writebuffer);
+			if(success==false) return false;
 			Trace.WriteLine("Step 2");
 			Thread.Sleep(200);
 
@@ -265,6 +266,7 @@ namespace CopTraxIIUtils
 			
 			writebuffer = Utils.HexStringToByteArray(packet);
 			success = m_usb.WriteRawByteDevice(writebuffer);
+			if(success==false) return false;
 			Trace.WriteLine("Step 3");
 			Thread.Sleep(200);
 			
@@ -276,6 +278,7 @@ namespace CopTraxIIUtils
 			}
 			writebuffer = Utils.HexStringToByteArray(packet);
 			success = m_usb.WriteRawByteDevice(writebuffer);
+			if(success==false) return false;
 			Trace.WriteLine("Step 4");
 			Thread.Sleep(200);
 			

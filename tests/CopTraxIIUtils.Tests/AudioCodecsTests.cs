@@ -80,4 +80,12 @@ public class AudioCodecsTests
 		Assert.Equal(5, usb.Reports.Count);
 		Assert.Equal(new byte[] { 0xB2, 0x03, 0x21 }, usb.Reports[4]);
 	}
+
+	[Fact]
+	public void WriteCodecsStopsAtAFailedReport()
+	{
+		usb.FailedReport = 2;
+		Assert.False(new AudioCodecs(usb).WriteCodecs(null, null, null));
+		Assert.Equal(3, usb.Reports.Count);
+	}
 }
