@@ -29,7 +29,6 @@ namespace CopTraxIIUtils
 			try
 			{
 				String	text = File.ReadAllText(configFile);
-				int	length = text.Length;
 				
 				String[] lines = text.Split('\n');
 				
@@ -87,7 +86,6 @@ namespace CopTraxIIUtils
 			try
 			{
 				String	text = File.ReadAllText(eq1File);
-				int	length = text.Length;
 				
 				String[] lines = text.Split('\n');
 		
@@ -162,7 +160,6 @@ namespace CopTraxIIUtils
 			try
 			{
 				String	text = File.ReadAllText(eq2File);
-				int	length = text.Length;
 				
 				String[] lines = text.Split('\n');
 		
