@@ -99,7 +99,7 @@ namespace CopTraxIIUtils
 					uint b0 = Convert.ToUInt16(splits[2],16);
 					uint b1 = Convert.ToUInt16(splits[4].Substring(3),16);
 					String temp = splits[6].Substring(3);
-					temp = temp.Substring((0),6);
+					temp = temp.Substring(0,6);
 					uint b2 = Convert.ToUInt16(temp,16);
 					
 					Console.WriteLine("K Hex values "+b0+" "+b1+" "+b2);
@@ -122,7 +122,7 @@ namespace CopTraxIIUtils
 					String[] second = line.Split(' ');
 					b0 = Convert.ToUInt16(second[0].Substring(3),16);
 					temp = second[2].Substring(3);
-					b1 = Convert.ToUInt16(temp.Substring((0),6),16);
+					b1 = Convert.ToUInt16(temp.Substring(0,6),16);
 
 					Console.WriteLine("C Hex values "+b0+" "+b1);
 					
@@ -173,7 +173,7 @@ namespace CopTraxIIUtils
 					uint b0 = Convert.ToUInt16(splits[2],16);
 					uint b1 = Convert.ToUInt16(splits[4].Substring(3),16);
 					String temp = splits[6].Substring(3);
-					temp = temp.Substring((0),6);
+					temp = temp.Substring(0,6);
 					uint b2 = Convert.ToUInt16(temp,16);
 					
 					Console.WriteLine("K Hex values "+b0+" "+b1+" "+b2);
@@ -196,7 +196,7 @@ namespace CopTraxIIUtils
 					String[] second = line.Split(' ');
 					b0 = Convert.ToUInt16(second[0].Substring(3),16);
 					temp = second[2].Substring(3);
-					b1 = Convert.ToUInt16(temp.Substring((0),6),16);
+					b1 = Convert.ToUInt16(temp.Substring(0,6),16);
 
 					Console.WriteLine("C Hex values "+b0+" "+b1);
 					
