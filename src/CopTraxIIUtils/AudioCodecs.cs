@@ -48,7 +48,7 @@ namespace CopTraxIIUtils
 					
 					// Now start reading the values
 					// Capture all the "register" values per the spec
-					for(int i=startofline; i<(startofline+82);i++)
+					for(int i=startofline; i<(startofline+CODEC_DEFINES.Length);i++)
 					{
 						String sLine = lines[i];
 						String[] splits = sLine.Split('\t');
